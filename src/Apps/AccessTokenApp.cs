@@ -2,7 +2,7 @@ using System.Net;
 using System.Resources;
 using System.Threading;
 using System.Threading.Tasks;
-using Microsoft.Extensions.CommandLineUtils;
+using McMaster.Extensions.CommandLineUtils;
 using Microsoft.Extensions.Logging;
 using Zendedex.SecretServer.Client.Rhel6.Infrastructure.Apps;
 using Zendedex.SecretServer.Client.Rhel6.Infrastructure.Attributes;

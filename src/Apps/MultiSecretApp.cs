@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Resources;
 using System.Threading;
 using System.Threading.Tasks;
-using Microsoft.Extensions.CommandLineUtils;
+using McMaster.Extensions.CommandLineUtils;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Zendedex.SecretServer.Client.Rhel6.Infrastructure.Apps;
