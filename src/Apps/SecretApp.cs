@@ -150,10 +150,10 @@ namespace Zendedex.SecretServer.Client.Rhel6.Apps
             // response body is written.
             if (options.AsDictionary.HasValue() && secretResponse.Model != null)
                  await app.WriteContentAsync(
-                    JsonConvert.SerializeObject(secretResponse.Model.Items.ToDictionary(x => x.Slug ?? "", x => x.ItemValue)));
+                    JsonConvert.SerializeObject(secretResponse.Model.Items.ToDictionary(x => x.Slug ?? "", x => x.ItemValue)), outputPath);
             else
             {
-                await app.WriteContentAsync(secretResponse.Content);
+                await app.WriteContentAsync(secretResponse.Content, outputPath);
              }
 
             return Success();
