@@ -13,12 +13,14 @@ using Zendedex.SecretServer.StandIn;
 namespace Zendedex.SecretServer.Client.Rhel6.Tests
 {
     /// <summary>
-    /// Runs the program's start as a user would, with its config and key directories in a
-    /// temporary folder when a command is given, and captures what it writes to standard output.
+    /// Runs the program's start as a user would, with its config directory in a temporary folder
+    /// and its key directory below that when a command is given, and captures what it writes to standard output.
     /// </summary>
     public sealed class Cli : IDisposable
     {
         public string Directory { get; } = System.IO.Directory.CreateTempSubdirectory().FullName;
+
+        public string KeyDirectory => Path.Combine(Directory, "key");
 
         public (int ExitCode, string Output) RunWithInput(string input, params string[] args)
         {
@@ -28,7 +30,7 @@ namespace Zendedex.SecretServer.Client.Rhel6.Tests
 
             try
             {
-                var directories = args.Length > 0 ? new[] { "-cd", Directory, "-kd", Directory } : args;
+                var directories = args.Length > 0 ? new[] { "-cd", Directory, "-kd", KeyDirectory } : args;
                 var exitCode = Program.Main(args.Concat(directories).ToArray()).Result;
                 return (exitCode, output.ToString());
             }
@@ -41,7 +43,8 @@ namespace Zendedex.SecretServer.Client.Rhel6.Tests
 
         public (int ExitCode, string Output) Run(params string[] args) => RunWithInput("", args);
 
-        public string[] SavedFiles() => System.IO.Directory.GetFiles(Directory).Select(Path.GetFileName).ToArray();
+        public string[] SavedFiles(string directory = null) =>
+            System.IO.Directory.GetFiles(directory ?? Directory).Select(Path.GetFileName).ToArray();
 
         /// <summary>
         /// Starts the server stand-in on a free loopback port.

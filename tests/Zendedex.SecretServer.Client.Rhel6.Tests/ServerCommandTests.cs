@@ -20,6 +20,7 @@ namespace Zendedex.SecretServer.Client.Rhel6.Tests
             using var cli = new Cli();
 
             Assert.Equal(0, cli.Run("init", "-u", url, "-r", "linux-hosts").ExitCode);
+            Assert.Equal(new[] { "sdk-client.key" }, cli.SavedFiles(cli.KeyDirectory));
             Assert.Equal($"Connected to endpoint {url}\n", cli.Run("status").Output);
             Assert.Equal(2, cli.Run("init", "-u", url, "-r", "linux-hosts").ExitCode);
             Assert.Equal((0, "This machine is already initialized.\n"), cli.Run("init", "-e"));
@@ -38,7 +39,7 @@ namespace Zendedex.SecretServer.Client.Rhel6.Tests
 
             Assert.Equal(2, exitCode);
             Assert.StartsWith("400 - Bad Request", output);
-            Assert.Equal(new[] { "sdk-client.key" }, cli.SavedFiles());
+            Assert.Empty(cli.SavedFiles());
         }
 
         [Fact]
