@@ -21,13 +21,7 @@ namespace Zendedex.SecretServer.Sdk.Infrastructure.Clients
             _configProvider = configProvider;
         }
 
-        public void Bust()
-        {
-            if (Directory.Exists(_configProvider.CacheDirectory))
-            {
-                Directory.Delete(_configProvider.CacheDirectory, true);
-            }
-        }
+        public void Bust() => _configProvider.DeleteCachedSecrets();
 
         internal async Task<ApiResponse<T>> GetAsync<T>(string key, Func<Task<ApiResponse<T>>> fromServer)
         {

@@ -61,7 +61,11 @@ namespace Zendedex.SecretServer.Sdk.Infrastructure.Providers
             File.Delete(EndpointPath);
             File.Delete(CredentialsPath);
             File.Delete(CacheSettingsPath);
+            DeleteCachedSecrets();
+        }
 
+        internal void DeleteCachedSecrets()
+        {
             if (Directory.Exists(CacheDirectory))
             {
                 Directory.Delete(CacheDirectory, true);
