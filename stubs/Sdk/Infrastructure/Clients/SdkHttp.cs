@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Zendedex.SecretServer.Sdk.Infrastructure.Models;
+using Zendedex.SecretServer.Sdk.Infrastructure.Providers;
 
 namespace Zendedex.SecretServer.Sdk.Infrastructure.Clients
 {
@@ -15,6 +16,9 @@ namespace Zendedex.SecretServer.Sdk.Infrastructure.Clients
     internal static class SdkHttp
     {
         private static readonly HttpClient Client = new HttpClient();
+
+        public static string Url(ISdkClientConfigProvider configProvider, string path) =>
+            configProvider.LoadEndpoint().TrimEnd('/') + "/" + path;
 
         public static HttpContent Json(object body) =>
             new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");

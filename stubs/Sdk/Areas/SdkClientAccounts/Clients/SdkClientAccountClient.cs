@@ -23,7 +23,7 @@ namespace Zendedex.SecretServer.Sdk.Areas.SdkClientAccounts.Clients
 
         public Task<ApiResponse<SdkClientAccountModel>> CreateSdkClientAccountAsync(SdkClientAccountCreateArgs args, CancellationToken cancellationToken)
         {
-            var request = new HttpRequestMessage(HttpMethod.Post, _configProvider.LoadEndpoint().TrimEnd('/') + "/api/v1/sdk-client-accounts")
+            var request = new HttpRequestMessage(HttpMethod.Post, SdkHttp.Url(_configProvider, "api/v1/sdk-client-accounts"))
             {
                 Content = SdkHttp.Json(args)
             };

@@ -51,7 +51,7 @@ namespace Zendedex.SecretServer.Sdk.Areas.Secrets.Clients
                 return new ApiResponse<T>(token.StatusCode, token.ReasonPhrase, token.Content);
             }
 
-            var request = new HttpRequestMessage(method, $"{_configProvider.LoadEndpoint().TrimEnd('/')}/api/v1/{path}");
+            var request = new HttpRequestMessage(method, SdkHttp.Url(_configProvider, $"api/v1/{path}"));
             request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token.Model.AccessToken);
 
             if (body != null)
