@@ -100,102 +100,111 @@ namespace Zendedex.SecretServer.Client.Rhel6.Apps
                 return Failure();
             }
 
-            // The endpoint is saved before the account is created, so every later failure path
-            // must call RemoveConfigurations to avoid leaving a half-initialized state that blocks
-            // the next init.
-            _configurationProvider.SaveEndpoint(urlInput);
-
-            // A new client starts with caching off and a zero age.
-            var cacheSettings = new CacheSettings
+            try
             {
-                Minutes = 0,
-                Strategy = CacheStrategy.Never
-            };
+                // The endpoint is saved before the account is created, so every later failure path
+                // must call RemoveConfigurations to avoid leaving a half-initialized state that blocks
+                // the next init.
+                _configurationProvider.SaveEndpoint(urlInput);
 
-            _configurationProvider.SaveCacheSettings(cacheSettings);
-
-            var ruleNameInput = string.Empty;
-
-            if (options.RuleName.HasValue())
-            {
-                ruleNameInput = options.RuleName.Value();
-            }
-
-            while (isInteractive && string.IsNullOrWhiteSpace(ruleNameInput))
-            {
-                ruleNameInput = await app.SwitchPromptAsync(
-                    ResourceManager.GetString("initialize_app_rule_prompt"),
-                    null,
-                    cancellationToken);
-            }
-
-            if (string.IsNullOrWhiteSpace(ruleNameInput))
-            {
-                await app.Out.WriteLineAsync(ResourceManager.GetString("initialize_app_rule_not_specified"));
-
-                _configurationProvider.RemoveConfigurations();
-
-                return Failure();
-            }
-
-            var onboardingKey = options.OnboardingKey.HasValue() ? options.OnboardingKey.Value() : null;
-
-            // Uses the base-class flag set at execution time rather than the local copy; both
-            // reflect the same --interactive option.
-            if (IsInteractive && string.IsNullOrWhiteSpace(onboardingKey))
-            {
-                var saveWithoutAssertInput = await app.SwitchPromptAsync(
-                    ResourceManager.GetString("initialize_app_onboarding_key_prompt"),
-                    "[ Y = Yes, N = No ]",
-                    cancellationToken);
-
-                // Any answer other than Y or YES, in any case, registers without an onboarding
-                // key, which stays null.
-                if (saveWithoutAssertInput.Equals("Y", StringComparison.OrdinalIgnoreCase) ||
-                    saveWithoutAssertInput.Equals("YES", StringComparison.OrdinalIgnoreCase))
+                // A new client starts with caching off and a zero age.
+                var cacheSettings = new CacheSettings
                 {
-                    while (string.IsNullOrWhiteSpace(onboardingKey))
+                    Minutes = 0,
+                    Strategy = CacheStrategy.Never
+                };
+
+                _configurationProvider.SaveCacheSettings(cacheSettings);
+
+                var ruleNameInput = string.Empty;
+
+                if (options.RuleName.HasValue())
+                {
+                    ruleNameInput = options.RuleName.Value();
+                }
+
+                while (isInteractive && string.IsNullOrWhiteSpace(ruleNameInput))
+                {
+                    ruleNameInput = await app.SwitchPromptAsync(
+                        ResourceManager.GetString("initialize_app_rule_prompt"),
+                        null,
+                        cancellationToken);
+                }
+
+                if (string.IsNullOrWhiteSpace(ruleNameInput))
+                {
+                    await app.Out.WriteLineAsync(ResourceManager.GetString("initialize_app_rule_not_specified"));
+
+                    _configurationProvider.RemoveConfigurations();
+
+                    return Failure();
+                }
+
+                var onboardingKey = options.OnboardingKey.HasValue() ? options.OnboardingKey.Value() : null;
+
+                // Uses the base-class flag set at execution time rather than the local copy; both
+                // reflect the same --interactive option.
+                if (IsInteractive && string.IsNullOrWhiteSpace(onboardingKey))
+                {
+                    var saveWithoutAssertInput = await app.SwitchPromptAsync(
+                        ResourceManager.GetString("initialize_app_onboarding_key_prompt"),
+                        "[ Y = Yes, N = No ]",
+                        cancellationToken);
+
+                    // Any answer other than Y or YES, in any case, registers without an onboarding
+                    // key, which stays null.
+                    if (saveWithoutAssertInput.Equals("Y", StringComparison.OrdinalIgnoreCase) ||
+                        saveWithoutAssertInput.Equals("YES", StringComparison.OrdinalIgnoreCase))
                     {
-                        onboardingKey = await app.SwitchPromptAsync(
-                            ResourceManager.GetString("initialize_app_onboarding_key_prompt2"),
-                            "",
-                            cancellationToken);
+                        while (string.IsNullOrWhiteSpace(onboardingKey))
+                        {
+                            onboardingKey = await app.SwitchPromptAsync(
+                                ResourceManager.GetString("initialize_app_onboarding_key_prompt2"),
+                                "",
+                                cancellationToken);
+                        }
                     }
                 }
+
+                var args = new SdkClientAccountCreateArgs
+                {
+                    ClientId = Guid.NewGuid(),
+                    Name = Environment.MachineName,
+                    Description = $"Machine : {Environment.MachineName}, OS : {RuntimeInformation.OSArchitecture} - {RuntimeInformation.FrameworkDescription} {RuntimeInformation.ProcessArchitecture}",
+                    RuleName = ruleNameInput,
+                    OnboardingKey = onboardingKey
+                };
+
+                var response = await _sdkClientAccountClient.CreateSdkClientAccountAsync(args, cancellationToken);
+
+                if (!response.IsSuccessStatusCode)
+                {
+                    await app.Out.WriteLineAsync($"{(int) response.StatusCode} - {response.ReasonPhrase}");
+                    await app.Out.WriteLineAsync($"{response.Content}");
+                    await app.WriteHorizonalRuleAsync();
+
+                    // Rolls back the endpoint and cache settings saved earlier so init can be run
+                    // again.
+                    _configurationProvider.RemoveConfigurations();
+
+                    return Failure();
+                }
+
+                var credentials = new ClientCredentials
+                {
+                    ClientId = $"sdk-client-{response.Model.ClientId}",
+                    ClientSecret = response.Model.ClientSecret
+                };
+
+                // Credentials are saved last, only after the server accepted the registration.
+                _configurationProvider.SaveCredentials(credentials);
             }
-
-            var args = new SdkClientAccountCreateArgs
+            catch
             {
-                ClientId = Guid.NewGuid(),
-                Name = Environment.MachineName,
-                Description = $"Machine : {Environment.MachineName}, OS : {RuntimeInformation.OSArchitecture} - {RuntimeInformation.FrameworkDescription} {RuntimeInformation.ProcessArchitecture}",
-                RuleName = ruleNameInput,
-                OnboardingKey = onboardingKey
-            };
-
-            var response = await _sdkClientAccountClient.CreateSdkClientAccountAsync(args, cancellationToken);
-
-            if (!response.IsSuccessStatusCode)
-            {
-                await app.Out.WriteLineAsync($"{(int) response.StatusCode} - {response.ReasonPhrase}");
-                await app.Out.WriteLineAsync($"{response.Content}");
-                await app.WriteHorizonalRuleAsync();
-
-                // Rolls back the endpoint and cache settings saved earlier so init can be run
-                // again.
                 _configurationProvider.RemoveConfigurations();
 
-                return Failure();
+                throw;
             }
-
-            var credentials = new ClientCredentials
-            {
-                ClientId = $"sdk-client-{response.Model.ClientId}",
-                ClientSecret = response.Model.ClientSecret
-            };
-
-            // Credentials are saved last, only after the server accepted the registration.
-            _configurationProvider.SaveCredentials(credentials);
 
             await app.WriteHorizonalRuleAsync();
 

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace Zendedex.SecretServer.Client.Rhel6.Tests
@@ -65,6 +66,15 @@ namespace Zendedex.SecretServer.Client.Rhel6.Tests
             using var cli = new Cli();
 
             Assert.Equal((2, "No valid secret server URL was given.\n"), cli.Run(args));
+            Assert.Empty(cli.SavedFiles());
+        }
+
+        [Fact]
+        public void InitEndedAtTheRulePromptSavesNothing()
+        {
+            using var cli = new Cli();
+
+            Assert.ThrowsAny<Exception>(() => cli.Run("init", "-i", "-u", "http://127.0.0.1:1"));
             Assert.Empty(cli.SavedFiles());
         }
 
