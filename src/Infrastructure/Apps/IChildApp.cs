@@ -1,6 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
 using McMaster.Extensions.CommandLineUtils;
+using Zendedex.SecretServer.Client.Rhel6.Constants;
 
 namespace Zendedex.SecretServer.Client.Rhel6.Infrastructure.Apps
 {
@@ -16,7 +17,7 @@ namespace Zendedex.SecretServer.Client.Rhel6.Infrastructure.Apps
         /// <summary>
         /// Failure defaults to exit code 2.
         /// </summary>
-        int Failure(int exitCode = 2);
+        int Failure(int exitCode = ExitCode.Failure);
     }
 
     /// <summary>
