@@ -7,6 +7,7 @@ using McMaster.Extensions.CommandLineUtils;
 using Microsoft.Extensions.Logging;
 using Zendedex.SecretServer.Client.Rhel6.Infrastructure.Apps;
 using Zendedex.SecretServer.Client.Rhel6.Infrastructure.Attributes;
+using Zendedex.SecretServer.Client.Rhel6.Infrastructure.Constants;
 using Zendedex.SecretServer.Client.Rhel6.Infrastructure.Extensions;
 using Zendedex.SecretServer.Client.Rhel6.Options;
 using Zendedex.SecretServer.Sdk.Areas.SdkClientAccounts.Clients;
@@ -148,7 +149,7 @@ namespace Zendedex.SecretServer.Client.Rhel6.Apps
                 {
                     var saveWithoutAssertInput = await app.SwitchPromptAsync(
                         ResourceManager.GetString("initialize_app_onboarding_key_prompt"),
-                        "[ Y = Yes, N = No ]",
+                        PromptHelpers.YesNo,
                         cancellationToken);
 
                     // Any answer other than Y or YES, in any case, registers without an onboarding
