@@ -121,12 +121,12 @@ namespace Zendedex.SecretServer.Client.Rhel6.Apps
                 }
 
                 // Field content is written as-is, with no "id=" prefix, unlike MultiSecretApp.
-                var content = processSecretFieldResponse(secretFieldResponse);
+                var content = ProcessSecretFieldResponse(secretFieldResponse);
                 await app.WriteContentAsync(content, outputPath);
                 return Success();
             }
 
-            var secretResponse = string.IsNullOrEmpty(comment) ? await _secretClient.GetSecretAsync(iSecret, null, cancellationToken) : await _secretClient.GetSecretRestrictedAsync(iSecret, restrictedArgs, cancellationToken); ;
+            var secretResponse = string.IsNullOrEmpty(comment) ? await _secretClient.GetSecretAsync(iSecret, null, cancellationToken) : await _secretClient.GetSecretRestrictedAsync(iSecret, restrictedArgs, cancellationToken);
             
             // Validate the response.
             if (secretResponse.StatusCode == System.Net.HttpStatusCode.Unauthorized)
@@ -163,7 +163,7 @@ namespace Zendedex.SecretServer.Client.Rhel6.Apps
         /// Returns the field as a string, falling back to the raw Content when the model is missing
         /// or cannot be cast to string.
         /// </summary>
-        public string processSecretFieldResponse(ApiResponse<dynamic> secretFieldResponse)
+        public string ProcessSecretFieldResponse(ApiResponse<dynamic> secretFieldResponse)
         {
             string content;
 
