@@ -44,8 +44,8 @@ namespace Zendedex.SecretServer.Client.Rhel6.Apps
             }
             else
             {
-                string define = ResourceManager.GetString("status_app_not_connected");
-                await app.WriteContentAsync(define);
+                string notConnectedMsg = ResourceManager.GetString("status_app_not_connected");
+                await app.WriteContentAsync(notConnectedMsg);
             }
 
             return Success();
